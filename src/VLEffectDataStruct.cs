@@ -4,11 +4,116 @@ using System.Text;
 using UnityEngine;
 using Newtonsoft.Json;
 using CYBEVIO.EffectEditor;
-using UnityEngine.Networking;
-using UnityEngine.UI;
 
 namespace CYBEVIO.EffectCore
 {
+    #region Define
+
+    public class VersionDefine
+    {
+        public const string Version_0_1_Beta = "0.1_Beta";
+        public const string Version_0_2_Beta = "0.2_Beta";
+
+        /// <summary>
+        /// The current version, written by Create and Serialize.
+        /// </summary>
+        public const string Version = "0.3_Beta";
+    }
+
+    public class SerializeDefine
+    {
+        public const string R = "R";
+        public const string G = "G";
+        public const string B = "B";
+        public const string A = "A";
+        public const string Scale = "Scale";
+        public const string Count = "Count";
+        public const string AppearType = "AppearType";
+        public const string DisappearType = "DisappearType";
+        public const string Time = "Time";
+
+        /// <summary>
+        /// The key whose value is the data's version.
+        /// </summary>
+        public const string VLEffectModule = "VLEffectModule";
+        public const string OriginalId = "OriginalId";
+        public const string Guid = "Guid";
+        public const string Path = "Path";
+        public const string Operations = "Operations";
+        public const string NodeDatas = "NodeDatas";
+        public const string Type = "Type";
+        public const string Tag = "Tag";
+        public const string Fields = "Fields";
+        public const string OperationDatas = "OperationDatas";
+    }
+
+    #endregion
+
+    #region Data
+
+    public class VLEffectOperateData
+    {
+        public string Guid;
+        public string Path;
+        public OperateType OperateType;
+        public OperateTag Tag;
+        public Dictionary<string, string> Fields = new Dictionary<string, string>();
+    }
+
+    public class VLEffectNodeData
+    {
+        public string Guid;
+        public string Path;
+        public List<VLEffectOperateData> OperateDatas = new List<VLEffectOperateData>();
+    }
+
+    public class VLEffectModuleData : ICloneable
+    {
+        public string OriginalId;
+        public string Guid;
+        public string Version;
+        public List<VLEffectNodeData> NodeDatas = new List<VLEffectNodeData>();
+
+        /// <summary>
+        /// The 0.1 and 0.2 layout, read by the version converters.
+        /// </summary>
+        public List<ParticleOperateInfo> InfoList = new List<ParticleOperateInfo>();
+        public List<ParticleOperateData> OperateList = new List<ParticleOperateData>();
+
+        /// <summary>
+        /// The operations of the object with that name, or null when it has none.
+        /// </summary>
+        public List<ParticleOperateData> GetOperateDataByName(string name)
+        {
+            List<ParticleOperateData> result = OperateList.FindAll(data => data.Name == name);
+            if (result.Count == 0)
+            {
+                return null;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// A shallow copy whose OperateList is its own list.
+        /// </summary>
+        public object Clone()
+        {
+            VLEffectModuleData result = (VLEffectModuleData)MemberwiseClone();
+            result.OperateList = new List<ParticleOperateData>(OperateList);
+            return result;
+        }
+    }
+
+    public class VLEffectModule
+    {
+        public string Guid;
+        public VLEffectModuleData Data;
+        public GameObject Display;
+        public VLEffectModuleComponent ModuleComponent;
+    }
+
+    #endregion
+
     #region Operate
 
     public enum OperateType
@@ -211,4 +316,46 @@ namespace CYBEVIO.EffectCore
 
     #endregion
 
+}
+
+namespace CYBEVIO.ParticleEffect.Utility
+{
+    public class CommonDefine
+    {
+        /// <summary>
+        /// The effect shader's name: render operations act only on materials that use it.
+        /// </summary>
+        public const string ShaderType = "VLEffect/Particle";
+        public const string ShaderKeyColor = "_TintColor";
+    }
+}
+
+namespace CYBEVIO.EffectEditor
+{
+    using CYBEVIO.EffectCore;
+
+    public class ParticleOperateInfo
+    {
+        public string Name;
+    }
+
+    public class ParticleOperateData
+    {
+        public string Name;
+        public OperateType Type;
+        public int SubType;
+        public float Time;
+    }
+
+    public class CommonConfigHelper
+    {
+        public static ParticleOperateData CreateOperateData(OperateType type, int subType, float time)
+        {
+            ParticleOperateData data = new ParticleOperateData();
+            data.Type = type;
+            data.SubType = subType;
+            data.Time = time;
+            return data;
+        }
+    }
 }

@@ -87,8 +87,7 @@ namespace CYBEVIO.EffectCore
                 result.OperateList.Add(resData.OperateList[i]);
             }
 
-            // The version is set to 0.2 here, not 0.3.
-            result.Version = VersionDefine.Version_0_2_Beta;
+            result.Version = VersionDefine.Version;
             return result;
         }
     }

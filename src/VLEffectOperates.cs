@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using DG.Tweening;
+using CYBEVIO.ParticleEffect.Utility;
 namespace CYBEVIO.EffectCore
 {
     //出现操作 数据
