@@ -105,11 +105,7 @@ namespace CYBEVIO.EffectCore
     {
         public override void SetDefaultField(Dictionary<string, string> fields)
         {
-            ParticleSystem particle = GetComponent<ParticleSystem>();
-            if (particle)
-            {
-                particle.maxParticles = VLEffectModuleFunc.Field2Count(fields);
-            }
+            GetComponent<ParticleSystem>().maxParticles = VLEffectModuleFunc.Field2Count(fields);
         }
     }
 }
