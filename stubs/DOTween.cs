@@ -107,8 +107,7 @@ namespace DG.Tweening
             onUpdate?.Invoke();
             if (elapsed >= duration)
             {
-                killed = true;
-                DOTweenComponent.Tweens.Remove(this);
+                Kill();
                 onComplete?.Invoke();
             }
         }
