@@ -18,7 +18,7 @@ namespace CYBEVIO.EffectCore
             Renderer renderer = go.GetComponent<Renderer>();
             // Only renderers using the common effect shader are bound; otherwise Target stays null
             // and Invoke does nothing.
-            if (renderer && renderer.material != null && renderer.material.shader.name == CommonDefine.ShaderType)
+            if (renderer && renderer.sharedMaterial != null && renderer.sharedMaterial.shader.name == CommonDefine.ShaderType)
             {
                 Target = renderer;
             }
@@ -64,6 +64,10 @@ namespace CYBEVIO.EffectCore
 
         private void InvokeFade(VLEffectOperateDisappearData data)
         {
+            if (tween != null)
+            {
+                tween.Kill();
+            }
             isInvoking = true;
             // Tweens an integer 0 to 100 and maps it to alpha (100 - n) / 100, e.g. 25 gives 0.75,
             // so alpha moves in steps of 0.01.
@@ -126,6 +130,7 @@ namespace CYBEVIO.EffectCore
             {
                 tween.Pause();
                 tween.Kill();
+                isInvoking = false;
             }
         }
 

@@ -35,7 +35,7 @@ namespace CYBEVIO.EffectCore
             // Only a renderer whose material uses the CommonDefine.ShaderType shader is accepted.
             // Otherwise Target stays null and every Invoke does nothing.
             Renderer targetRenderer = (target as GameObject).GetComponent<Renderer>();
-            if (targetRenderer && (targetRenderer.material != null) && (targetRenderer.material.shader.name == CommonDefine.ShaderType))
+            if (targetRenderer && (targetRenderer.sharedMaterial != null) && (targetRenderer.sharedMaterial.shader.name == CommonDefine.ShaderType))
             {
                 Target = targetRenderer;
             }
@@ -73,6 +73,10 @@ namespace CYBEVIO.EffectCore
 
         private void InvokeFade(VLEffectOperateAppearData data)
         {
+            if (tween != null)
+            {
+                tween.Kill(false);
+            }
             isInvoking = true;
             // Tweens an integer from 0 to 100 and writes alpha only when the step changes, giving
             // at most 100 material writes. With a Time of 3, that is about one step every 0.03 s.
@@ -132,6 +136,7 @@ namespace CYBEVIO.EffectCore
             {
                 tween.Pause();
                 tween.Kill(false);
+                isInvoking = false;
             }
             
         }
@@ -156,7 +161,7 @@ namespace CYBEVIO.EffectCore
         public void SetTarget(object target)
         {
             Renderer targetRenderer = (target as GameObject).GetComponent<Renderer>();
-            if (targetRenderer && (targetRenderer.material != null) && (targetRenderer.material.shader.name == CommonDefine.ShaderType))
+            if (targetRenderer && (targetRenderer.sharedMaterial != null) && (targetRenderer.sharedMaterial.shader.name == CommonDefine.ShaderType))
             {
                 Target = targetRenderer;
             }

@@ -250,18 +250,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public Material sharedMaterial;
-
-        public Material material
-        {
-            get
-            {
-                return sharedMaterial;
-            }
-            set
-            {
-                sharedMaterial = value;
-            }
-        }
     }
 
     public class SpriteRenderer : Renderer

@@ -62,6 +62,16 @@ namespace CYBEVIO.EffectCore.Tests
             Assert.True(finished);
             Assert.False(appear.IsInvoking());
             Assert.Equal(1, Host.ColorOf(prefab, "Glow").a);
+
+            // A second fade replaces the first, and Reset cancels it.
+            appear.Invoke(new VLEffectOperateAppearData(AppearType.Fade, 0.2f));
+            Host.Steps(2);
+            appear.Invoke(new VLEffectOperateAppearData(AppearType.Fade, 0.2f));
+            Host.Steps(2);
+            appear.Reset();
+            Host.Steps(2);
+            Assert.False(appear.IsInvoking());
+            Assert.Equal(1, Host.ColorOf(prefab, "Glow").a);
         }
 
         [Fact]
@@ -73,6 +83,8 @@ namespace CYBEVIO.EffectCore.Tests
             bool finished = false;
 
             disappear.Invoke(new VLEffectOperateDisappearData(DisappearType.Fade, 0.2f, delegate () { finished = true; }));
+            Host.Steps(2);
+            disappear.Invoke(new VLEffectOperateDisappearData(DisappearType.Fade, 0.2f, delegate () { finished = true; }));
             Host.Steps(5);
             Assert.True(disappear.IsInvoking());
             Assert.InRange(Host.ColorOf(prefab, "Glow").a, 0.4f, 0.6f);
@@ -80,6 +92,7 @@ namespace CYBEVIO.EffectCore.Tests
             Host.Steps(10);
 
             Assert.False(finished);
+            Assert.False(disappear.IsInvoking());
             Assert.Equal(1, Host.ColorOf(prefab, "Glow").a);
         }
 
