@@ -34,15 +34,14 @@ namespace CYBEVIO.EffectCore
                 //版本不一致 进行兼容更新
                 if (data.Version != VersionDefine.Version)
                 {
-                    // The upgrade runs before any component is attached, so ImportA only sees data
-                    // in the current version's layout.
+                    // The upgrade runs before any component is attached, so ImportModule only sees
+                    // data in the current version's layout.
                     data = VLEffectModuleVersionUtils.UpdateVersion(data, display,VersionDefine.Version);
                 }
 
 
 
-                ImportA(data, display, OnFinish);
-                return;
+                ImportModule(data, display, OnFinish);
             });
         }
 
@@ -51,7 +50,7 @@ namespace CYBEVIO.EffectCore
         /// is not found are dropped together with all their operations. OnFinish runs synchronously
         /// at the end.
         /// </summary>
-        private void ImportA(VLEffectModuleData data, GameObject display, System.Action<VLEffectModule> OnFinish)
+        private void ImportModule(VLEffectModuleData data, GameObject display, System.Action<VLEffectModule> OnFinish)
         {
             VLEffectModule module = new VLEffectModule();
             module.ModuleComponent = display.AddComponent<VLEffectModuleComponent>();
