@@ -59,7 +59,7 @@ namespace CYBEVIO.EffectCore
                     {
                         // Every field is written as a string, matching the string parsing in
                         // VLEffectModuleFunc.
-                        fields.Add(pair.Key.ToString(), pair.Value.ToString());
+                        fields.Add(pair.Key, pair.Value);
                     }
                     operateData.Add(SerializeDefine.Fields, fields);
                     argsDatas.Add(operateArgs.Guid, operateData);

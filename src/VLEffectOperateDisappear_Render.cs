@@ -73,7 +73,6 @@ namespace CYBEVIO.EffectCore
             // so alpha moves in steps of 0.01.
             ulong alpha = 0;
             ulong curAlpha = 0;
-            Color resColor = Target.sharedMaterial.GetColor(CommonDefine.ShaderKeyColor);
             tween = DOTween.To(() => alpha, x => alpha = x, 100, data.Time)
                 .SetEase(Ease.Linear)
                 .OnUpdate(() =>
@@ -83,7 +82,7 @@ namespace CYBEVIO.EffectCore
                     if (curAlpha != alpha)
                     {
                         float resA = (100.0f - alpha) / 100.0f;
-                        resColor = Target.sharedMaterial.GetColor(CommonDefine.ShaderKeyColor);
+                        Color resColor = Target.sharedMaterial.GetColor(CommonDefine.ShaderKeyColor);
                         var color = new Color(resColor.r, resColor.g, resColor.b, resA);
 
                         Target.sharedMaterial.SetColor(CommonDefine.ShaderKeyColor, color);

@@ -30,14 +30,14 @@ namespace CYBEVIO.EffectCore
             // next positive value scales from the last visible one.
             if (scaleValue < float.Epsilon)
             {
-                Target.gameObject.SetActive(false);
+                Target.SetActive(false);
                 return;
             }
             else
             {
-                if (!Target.gameObject.activeInHierarchy)
+                if (!Target.activeInHierarchy)
                 {
-                    Target.gameObject.SetActive(true);
+                    Target.SetActive(true);
                 }
             }
 

@@ -82,7 +82,6 @@ namespace CYBEVIO.EffectCore
             // at most 100 material writes. With a Time of 3, that is about one step every 0.03 s.
             ulong alpha = 0;
             ulong curAlpha = 0;
-            Color resColor = Target.sharedMaterial.GetColor(CommonDefine.ShaderKeyColor);
             tween = DOTween.To(()=>alpha,x=>alpha=x,100,data.Time).SetEase(Ease.Linear)
             .OnUpdate(delegate ()
             {
@@ -93,7 +92,7 @@ namespace CYBEVIO.EffectCore
                     float temp = alpha / 100f;
                     // The colour is re-read on each step so RGB changes made during the fade are
                     // kept and only alpha is replaced.
-                    resColor = Target.sharedMaterial.GetColor(CommonDefine.ShaderKeyColor);
+                    Color resColor = Target.sharedMaterial.GetColor(CommonDefine.ShaderKeyColor);
                     Color tempColor = new Color(resColor.r, resColor.g, resColor.b, temp);
                     Target.sharedMaterial.SetColor(CommonDefine.ShaderKeyColor, tempColor);
                     curAlpha = alpha;

@@ -58,14 +58,6 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
 
-        public GameObject gameObject
-        {
-            get
-            {
-                return this;
-            }
-        }
-
         public bool activeSelf { get; private set; }
 
         public bool activeInHierarchy

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using CYBEVIO.EffectCore;
 
@@ -64,7 +63,7 @@ namespace CYBEVIO.EffectCore.ParticleModuleHelp
             var particles = this.gameObject.GetComponentsInChildren<ParticleSystem>();
             if (particles != null)
             {
-                particleList.AddRange(particles.ToList());
+                particleList.AddRange(particles);
             }
 
             SetSingleTime();
@@ -160,8 +159,7 @@ namespace CYBEVIO.EffectCore.ParticleModuleHelp
 
         private void EffectCorePause()
         {
-            VLEffectOperateComponent[] components;
-            components = this.gameObject.GetComponentsInChildren<VLEffectOperateComponent>();
+            VLEffectOperateComponent[] components = this.gameObject.GetComponentsInChildren<VLEffectOperateComponent>();
 
             for (int i = 0; i < components.Length; i++)
             {
@@ -171,8 +169,7 @@ namespace CYBEVIO.EffectCore.ParticleModuleHelp
 
         private void EffectCoreRePlay()
         {
-            VLEffectOperateComponent[] components;
-            components = this.gameObject.GetComponentsInChildren<VLEffectOperateComponent>();
+            VLEffectOperateComponent[] components = this.gameObject.GetComponentsInChildren<VLEffectOperateComponent>();
 
             for (int i = 0; i < components.Length; i++)
             {
@@ -182,8 +179,7 @@ namespace CYBEVIO.EffectCore.ParticleModuleHelp
 
         private void EffectCoreStop()
         {
-            VLEffectOperateComponent[] components;
-            components = this.gameObject.GetComponentsInChildren<VLEffectOperateComponent>();
+            VLEffectOperateComponent[] components = this.gameObject.GetComponentsInChildren<VLEffectOperateComponent>();
 
             for (int i = 0; i < components.Length; i++)
             {
