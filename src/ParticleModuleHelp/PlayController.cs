@@ -21,7 +21,7 @@ namespace CYBEVIO.EffectCore.ParticleModuleHelp
         /// Fallback length of one run, used when no system gives a positive length.
         /// </summary>
         private float mSingleTime = 1000f;
-        private int times = 0;
+        private int playedTimes = 0;
         private PlayState mState = PlayState.Stop;
         private List<ParticleSystem> particleList;
 
@@ -117,8 +117,8 @@ namespace CYBEVIO.EffectCore.ParticleModuleHelp
             // Times of 0 or 1 stops after one run.
             if (PlayTime > mSingleTime)
             {
-                times++;
-                if (times < mTimes)
+                playedTimes++;
+                if (playedTimes < mTimes)
                 {
                     StopParticle();
                     Play();
@@ -228,7 +228,7 @@ namespace CYBEVIO.EffectCore.ParticleModuleHelp
         public void Stop()
         {
             // Resets the run count so the next Play repeats the full Times again.
-            times = 0;
+            playedTimes = 0;
             StopParticle();
             EffectCoreStop();
             this.gameObject.SetActive(false);
