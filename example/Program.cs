@@ -1,4 +1,4 @@
-// The start: does the host's part, on the Unity stand-in in stubs/, and no more. It builds a prefab,
+// An example host: does the host's part, on the Unity stand-in in stubs/, and no more. It builds a prefab,
 // creates an effect module for it, exports and imports it, and plays the imported display twice.
 using System;
 using UnityEngine;

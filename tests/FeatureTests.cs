@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CYBEVIO.EffectCore.Tests
 {
-    public class JobTests
+    public class FeatureTests
     {
         [Fact]
         public void CreateGivesOneNodePerPrimaryChildWithDefaultOperationsAndComponents()
